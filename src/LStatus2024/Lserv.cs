@@ -74,7 +74,7 @@ namespace LStatus2024
             // The tree pass below relies on every license row following the feature row it belongs
             // to.
             MyNativeMethods.registered_licenses_walker(
-                new OnFeatureDelegate((f_name, f_version, num, exp_date, pri_info, pub_info) =>
+                new OnFeatureDelegate((f_name, f_version, num, exp_date, pub_info, pri_info) =>
                 {
                     var row = new DataGridViewRow();
 
@@ -159,11 +159,18 @@ namespace LStatus2024
                     }
                     else  // a parent or a single node
                     {
-                        // A feature with exactly one license keeps it inline: the child row just
-                        // after it, already counted, is dropped and the feature stays Single.
+                        // A feature with exactly one license keeps it inline: the state, count
+                        // and dates of the child row just after it, already counted, move into the
+                        // feature row, the child row is dropped and the feature stays Single.
                         // Otherwise the feature becomes a foldable Parent.
                         if (c == 1)
                         {
+                            var child = dataGridViewLic.Rows[i + 1];
+                            for (int col = 6; col <= 9; col++)
+                            {
+                                row.Cells[col].Value = child.Cells[col].Value;
+                            }
+                            row.Cells[6].ToolTipText = child.Cells[6].ToolTipText;
                             dataGridViewLic.Rows.RemoveAt(i + 1);
                         }
                         else

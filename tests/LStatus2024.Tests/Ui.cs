@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -20,6 +22,44 @@ namespace LStatus2024.Tests
         public static string[] Headers(DataGridView grid)
         {
             return grid.Columns.Cast<DataGridViewColumn>().Select(c => c.HeaderText).ToArray();
+        }
+
+        /// <summary>
+        /// A shown Form1 after the user typed localhost and pressed Refresh: the stand-in server
+        /// (make test starts it) serves stubs/licenses.txt.
+        /// </summary>
+        public static Form1 Refreshed()
+        {
+            var form = new Form1();
+            form.Show();
+            Find<ComboBox>(form, "comboBoxHostname").Text = "localhost";
+            Find<Button>(form, "buttonRefresh").PerformClick();
+            return form;
+        }
+
+        /// <summary>
+        /// Column index of every row as text, "" for an empty cell.
+        /// </summary>
+        public static string[] Column(DataGridView grid, int index)
+        {
+            return grid.Rows.Cast<DataGridViewRow>().Select(r => string.Concat(r.Cells[index].Value)).ToArray();
+        }
+
+        /// <summary>
+        /// The row's node type, Single, Parent or Child, from the TagRow that Form1 keeps in its Tag.
+        /// </summary>
+        public static string Node(DataGridViewRow row)
+        {
+            return row.Tag.GetType().GetField("node", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(row.Tag).ToString();
+        }
+
+        /// <summary>
+        /// Calls a control's protected On... method, which raises its event as a click or a key would.
+        /// </summary>
+        public static void Raise(Control control, string onMethod, EventArgs args)
+        {
+            control.GetType().GetMethod(onMethod, BindingFlags.Instance | BindingFlags.NonPublic,
+                null, new[] { args.GetType() }, null).Invoke(control, new object[] { args });
         }
     }
 }
