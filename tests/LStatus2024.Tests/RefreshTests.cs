@@ -16,7 +16,7 @@ namespace LStatus2024.Tests
             {
                 var grid = Ui.Find<DataGridView>(form, "dataGridViewLic");
                 Assert.Equal(new[] { "cad_core", "", "", "cad_view", "sim_solver_dev", "sim_post_de" }, Ui.Column(grid, 1));
-                var rows = grid.Rows.Cast<DataGridViewRow>().ToArray();
+                var rows = Ui.Rows(grid);
                 // Named comes from the private info and wins over the _dev suffix.
                 Assert.Equal(new[] { "Named", "", "Named", "Dev" },
                     new[] { rows[0], rows[3], rows[4], rows[5] }.Select(r => r.Cells[5].ToolTipText));
@@ -45,7 +45,7 @@ namespace LStatus2024.Tests
                 Assert.Equal(new[] { "2", "", "", "2", "", "", "1", "", "0" }, Ui.Column(grid, 5));
                 Assert.Equal(new[] { "", "mike", "alice", "", "zoe", "mike", "", "dave", "" }, Ui.Column(grid, 6));
                 Assert.Equal(new[] { "Parent", "Child", "Child", "Parent", "Child", "Child", "Parent", "Child", "Single" },
-                    grid.Rows.Cast<DataGridViewRow>().Select(Ui.Node));
+                    Ui.Rows(grid).Select(Ui.Node));
 
                 Ui.Find<CheckBox>(form, "checkBoxOnlyLicenses").Checked = true;
                 Assert.Equal(9, grid.Rows.Count);
@@ -67,7 +67,7 @@ namespace LStatus2024.Tests
                     "zoe|lab-07|2026-12-14 09:10|2026-12-14 21:10|cad_view|9.15|9|2027-03-31",
                     "mike|ws-mike|2026-12-14 09:45|2026-12-14 21:45|cad_view|9.15|9|2027-03-31",
                     "dave|ws-dave|2026-12-14 10:00|2026-12-14 22:00|sim_solver_dev|2.1_a|2|2027-01-31",
-                }, grid.Rows.Cast<DataGridViewRow>().Select(r =>
+                }, Ui.Rows(grid).Select(r =>
                     string.Join("|", Enumerable.Range(1, 8).Select(i => r.Cells[i].Value))));
             }
         }
@@ -83,7 +83,7 @@ namespace LStatus2024.Tests
                 Assert.Equal(new[] { "", "10", "9", "", "10", "", "9", "", "2" }, Ui.Column(grid, 7));
                 // A client's times are those of its first session.
                 Assert.Equal("2026-12-14 08:02", grid.Rows[0].Cells[3].Value);
-                Assert.Equal(new[] { "Parent", "Child", "Child" }, grid.Rows.Cast<DataGridViewRow>().Take(3).Select(Ui.Node));
+                Assert.Equal(new[] { "Parent", "Child", "Child" }, Ui.Rows(grid).Take(3).Select(Ui.Node));
             }
         }
 

@@ -37,12 +37,17 @@ namespace LStatus2024.Tests
             return form;
         }
 
+        public static DataGridViewRow[] Rows(DataGridView grid)
+        {
+            return grid.Rows.Cast<DataGridViewRow>().ToArray();
+        }
+
         /// <summary>
         /// Column index of every row as text, "" for an empty cell.
         /// </summary>
         public static string[] Column(DataGridView grid, int index)
         {
-            return grid.Rows.Cast<DataGridViewRow>().Select(r => string.Concat(r.Cells[index].Value)).ToArray();
+            return Rows(grid).Select(r => string.Concat(r.Cells[index].Value)).ToArray();
         }
 
         /// <summary>
