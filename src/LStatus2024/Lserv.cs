@@ -55,6 +55,7 @@ namespace LStatus2024
             int lib_checker;
             IntPtr plat_file = Marshal.StringToHGlobalAnsi("");
             MyNativeMethods.initialize(7, 8, 0, 1, plat_file, out lib_checker);
+            Marshal.FreeHGlobal(plat_file);
         }
 
         public static void finalize_rms()
@@ -162,7 +163,8 @@ namespace LStatus2024
                         // A feature with exactly one license keeps it inline: the state, count
                         // and dates of the child row just after it, already counted, move into the
                         // feature row, the child row is dropped and the feature stays Single.
-                        // Otherwise the feature becomes a foldable Parent.
+                        // With several licenses the feature becomes a foldable Parent; with none
+                        // it stays Single.
                         if (c == 1)
                         {
                             var child = dataGridViewLic.Rows[i + 1];
@@ -173,7 +175,7 @@ namespace LStatus2024
                             row.Cells[6].ToolTipText = child.Cells[6].ToolTipText;
                             dataGridViewLic.Rows.RemoveAt(i + 1);
                         }
-                        else
+                        else if (c > 1)
                         {
                             row.Tag = new Form1.TagRow { node = Form1.Node_Type.Parent };
                             row.Cells[0].Value = Properties.Resources.tree_unfold;
@@ -358,7 +360,8 @@ namespace LStatus2024
                 }),
                 new OnClientDelegate((f_name, f_version, user_name, host_name, start_time, end_time) =>
                 {
-                    var key = user_name + host_name;
+                    // NUL can't occur in the native strings, so it keeps user and host apart.
+                    var key = user_name + "\0" + host_name;
                     if (!sorted_keys.Contains(key)) {
                         sorted_keys.Add(item: key);
                     }
