@@ -223,15 +223,14 @@ namespace LStatus2024
 
         public static string get_label_date()
         {
-            var Today = DateTime.Today;
-            return Today.ToString("yyyy-MM-dd");
+            return DateTime.Today.ToString("yyyy-MM-dd");
         }
 
         public Form1()
         {
             InitializeComponent();
-            labelVersion.Text = "Version : r118081";
-            labelVersion.Text = get_label_date() + " / r118081";
+            labelVersion.Text = "Version : r" + VersionInfo.SvnVersion;
+            labelVersion.Text = get_label_date() + " / r" + VersionInfo.SvnVersion;
             // Licensed
             dataGridViewLic.Columns.Add(getDataCol(Column_Type.Tree, false));
             dataGridViewLic.Columns.Add(getDataCol(Column_Type.Feature_Name, false));
