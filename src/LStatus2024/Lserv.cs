@@ -31,7 +31,7 @@ namespace LStatus2024
 
             [DllImport(C_RMSW_Dll, EntryPoint = "RMSW_license_clients_walker", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
             public static extern int license_clients_walker(OnFeatureDelegate p_on_feature_cb,
-                OnClientDelegate p_on_license_cb);
+                OnClientDelegate p_on_client_cb);
         }
 
         /// <summary>
@@ -94,7 +94,6 @@ namespace LStatus2024
                         type_str = "Dev";
                     }
 
-                    var config = Properties.Resources.no_image;
                     row.CreateCells(dataGridViewLic,
                         Properties.Resources.no_image,
                         f_name,
@@ -102,7 +101,7 @@ namespace LStatus2024
                         num,
                         exp_date,
                         type,
-                        config,
+                        Properties.Resources.no_image,
                         "",
                         "",
                         "",
@@ -119,7 +118,6 @@ namespace LStatus2024
                 {
                     var row = new DataGridViewRow();
 
-                    var type = Properties.Resources.no_image;
                     // Only state 1 counts as active; any other value shows the red ball and
                     // "Inactive".
                     var state_image = state == 1 ? Properties.Resources.green_ball : Properties.Resources.red_ball;
@@ -130,7 +128,7 @@ namespace LStatus2024
                         "", 
                         "", 
                         "", 
-                        type,
+                        Properties.Resources.no_image,
                         state_image,
                         num,
                         start_date,
@@ -199,7 +197,7 @@ namespace LStatus2024
             dataGridViewLicCli.Rows.Clear();
 
             MyNativeMethods.license_clients_walker(
-                new OnFeatureDelegate((f_name, f_version, num, exp_date, pri, pub) =>
+                new OnFeatureDelegate((f_name, f_version, num, exp_date, pub_info, pri_info) =>
                 {
                     var row = new DataGridViewRow();
                     row.CreateCells(dataGridViewLicCli,
@@ -265,7 +263,7 @@ namespace LStatus2024
                         } else {
                             // A feature without sessions stays a Single row unless show_only_used
                             // removes it.
-                            if (show_only_used == true)
+                            if (show_only_used)
                                 dataGridViewLicCli.Rows.RemoveAt(i);
                         }
                         num_sessions = 0;
@@ -347,7 +345,7 @@ namespace LStatus2024
             Dictionary<string, ClientType> clients = new Dictionary<string, ClientType>();
             // Keeps clients in the order they first appear, because Dictionary enumeration order
             // is not guaranteed.
-            List<string> sorted_keys = new List<string>();
+            List<string> ordered_keys = new List<string>();
 
             dataGridViewCliLic.Rows.Clear();
 
@@ -362,28 +360,27 @@ namespace LStatus2024
                 {
                     // NUL can't occur in the native strings, so it keeps user and host apart.
                     var key = user_name + "\0" + host_name;
-                    if (!sorted_keys.Contains(key)) {
-                        sorted_keys.Add(item: key);
+                    if (!ordered_keys.Contains(key)) {
+                        ordered_keys.Add(key);
                     }
                     // Start and end time come from the client's first session. Later sessions only
                     // add their feature, and the same feature is added once per session.
-                    if (!clients.ContainsKey(key: key))
+                    if (!clients.ContainsKey(key))
                     {
                         var features = new List<List<object>>();
-                        features.Add(item: curr_feature);
-                        var val = new ClientType(user_name, host_name, start_time, end_time, features);
-                        clients[key] = val;
+                        features.Add(curr_feature);
+                        clients[key] = new ClientType(user_name, host_name, start_time, end_time, features);
                     }
                     else
                     {
                         // Each feature list holds name, version, count and expiry at indexes 0 to
                         // 3.
-                        clients[key].features.Add(item: curr_feature);
+                        clients[key].features.Add(curr_feature);
                     }
                 })
             );
 
-            foreach(var key in sorted_keys)
+            foreach(var key in ordered_keys)
             {
                 var client = clients[key];
                 var row = new DataGridViewRow();
