@@ -413,7 +413,7 @@ namespace LStatus2024
                             return;
                         }
                     }
-                };
+                }
             }
         }
         /// <summary>
@@ -540,35 +540,33 @@ namespace LStatus2024
             List<RowInfo> rowInfos = new List<RowInfo>();
             foreach (DataGridViewRow row in gridView.Rows)
             {
+                // Untagged rows are never collected, so they are not re-added after the Clear
+                // below.
+                if (row.Tag != null)
                 {
-                    // Untagged rows are never collected, so they are not re-added after the Clear
-                    // below.
-                    if (row.Tag != null)
+                    DataGridViewCell cell = row.Cells[colIndex];
+                    TagRow tagRow = (TagRow)row.Tag;
+                    // A Child attaches to the most recently collected Single or Parent. The
+                    // first tagged row is therefore expected not to be a Child.
+                    if (
+                        tagRow.node == Node_Type.Single ||
+                        tagRow.node == Node_Type.Parent
+                        )
                     {
-                        DataGridViewCell cell = row.Cells[colIndex];
-                        TagRow tagRow = (TagRow)row.Tag;
-                        // A Child attaches to the most recently collected Single or Parent. The
-                        // first tagged row is therefore expected not to be a Child.
-                        if (
-                            tagRow.node == Node_Type.Single ||
-                            tagRow.node == Node_Type.Parent
-                            )
+                        // Sort parent rows.
+                        RowInfo rowInfo = new RowInfo()
                         {
-                            // Sort parent rows.
-                            RowInfo rowInfo = new RowInfo()
-                            {
-                                info =
-                                    (colInfo.col_type == Column_Type.License_Type
-                                    ? cell.ToolTipText : cell.Value.ToString()),
-                                index = row.Index,
-                                children_indexes = new List<int>()
-                            };
-                            rowInfos.Add(rowInfo);
-                        }
-                        else if (tagRow.node == Node_Type.Child)
-                        {
-                            rowInfos[rowInfos.Count - 1].children_indexes.Add(row.Index);
-                        }
+                            info =
+                                (colInfo.col_type == Column_Type.License_Type
+                                ? cell.ToolTipText : cell.Value.ToString()),
+                            index = row.Index,
+                            children_indexes = new List<int>()
+                        };
+                        rowInfos.Add(rowInfo);
+                    }
+                    else if (tagRow.node == Node_Type.Child)
+                    {
+                        rowInfos[rowInfos.Count - 1].children_indexes.Add(row.Index);
                     }
                 }
             }
@@ -588,7 +586,7 @@ namespace LStatus2024
                         RowInfo childRowInfo = new RowInfo()
                         {
                             info = gridView.Rows[childRowIndex].Cells[colIndex].Value.ToString(),
-                            index = gridView.Rows[childRowIndex].Index
+                            index = childRowIndex
                         };
                         ChildrowInfos.Add(childRowInfo);
                     }
